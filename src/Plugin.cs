@@ -29,7 +29,7 @@ namespace TrueRoyalBuff
 
         public static EncounterBlueprintData.CardBlueprint CreateCardBlueprint(string name)
         {
-            EncounterBlueprintData.CardBlueprint card = new EncounterBlueprintData.CardBlueprint
+            return new EncounterBlueprintData.CardBlueprint
             {
                 minDifficulty = -1,
                 maxDifficulty = 99999,
@@ -39,7 +39,6 @@ namespace TrueRoyalBuff
                 randomReplaceChance = -1,
                 card = CardLoader.GetCardByName(name)
             };
-            return card;
         }
 
         public void Awake()
@@ -237,8 +236,7 @@ namespace TrueRoyalBuff
             Singleton<PirateSkullBossCannons>.Instance.AimCannons();
             yield return new WaitForSeconds(0.3f);
             int seed = SaveManager.SaveFile.GetCurrentRandomSeed() + TurnManager.Instance.TurnNumber;
-            bool flag = __instance.targetIconPrefab == null;
-            if (flag)
+            if (__instance.targetIconPrefab == null)
             {
                 __instance.targetIconPrefab = ResourceBank.Get<GameObject>("Prefabs/Cards/SpecificCardModels/CannonTargetIcon");
             }
@@ -260,7 +258,6 @@ namespace TrueRoyalBuff
                 __instance.playedCannonTargetDialogue = true;
             }
             yield return new WaitForSeconds(0.3f);
-            yield break;
         }
 
         [HarmonyPatch(typeof(PirateSkullBattleSequencer), "RespondsToUpkeep")]
@@ -279,8 +276,7 @@ namespace TrueRoyalBuff
         [HarmonyPrefix]
         public static void ReplaceMusic(AudioController __instance, ref string loopName)
         {
-            bool flag = loopName == "boss_pirateskull_base";
-            if (flag)
+            if (loopName == "boss_pirateskull_base")
             {
                 __instance.Loops.Add(clip);
                 loopName = clip.name;
@@ -301,7 +297,6 @@ namespace TrueRoyalBuff
                 gameObject.transform.localRotation = Quaternion.identity;
                 seq.targetIcons.Add(gameObject);
             }
-            yield break;
         }
     }
 }
