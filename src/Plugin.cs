@@ -55,13 +55,13 @@ namespace TrueRoyalBuff
             card.abilities.Add(Ability.StrafeSwap);
             card.abilities.Add(Ability.Reach);
 
-            CardInfo card_a = TrueLoad("!GIANTCARD_SHIP");
-            card_a.displayedName = "april fools idiot";
-            card_a.baseHealth = 69420;
-            card_a.baseAttack = 69420;
-            card_a.abilities.Add(Ability.PreventAttack);
-            card_a.abilities.Add(Ability.Sniper);
-            card_a.abilities.Add(Ability.Deathtouch);
+            CardInfo ship = TrueLoad("!GIANTCARD_SHIP");
+            ship.displayedName = "april fools idiot";
+            ship.baseHealth = 69420;
+            ship.baseAttack = 69420;
+            ship.abilities.Add(Ability.PreventAttack);
+            ship.abilities.Add(Ability.Sniper);
+            ship.abilities.Add(Ability.Deathtouch);
 
             data.minDifficulty = -1;
             data.maxDifficulty = 99999;
@@ -223,8 +223,8 @@ namespace TrueRoyalBuff
                 }
             };
 
-            var Harmony = new Harmony(GUID);
-            Harmony.PatchAll();
+            var harmony = new Harmony(GUID);
+            harmony.PatchAll();
          }
 
         [HarmonyPatch(typeof(PirateSkullBattleSequencer), "ChooseCannonTargetsSequence")]
@@ -246,10 +246,10 @@ namespace TrueRoyalBuff
             foreach (CardSlot slot in __instance.cannonTargetSlots)
             {
                 yield return new WaitForSeconds(0.05f);
-                GameObject gameObject = Instantiate(__instance.targetIconPrefab, slot.transform);
-                gameObject.transform.localPosition = new Vector3(0f, 0.25f, 0f);
-                gameObject.transform.localRotation = Quaternion.identity;
-                __instance.targetIcons.Add(gameObject);
+                GameObject icon = Instantiate(__instance.targetIconPrefab, slot.transform);
+                icon.transform.localPosition = new Vector3(0f, 0.25f, 0f);
+                icon.transform.localRotation = Quaternion.identity;
+                __instance.targetIcons.Add(icon);
             }
             yield return new WaitForSeconds(0.3f);
             if (!__instance.playedCannonTargetDialogue)
@@ -285,17 +285,17 @@ namespace TrueRoyalBuff
 
         [HarmonyPatch(typeof(PirateSkullBossOpponent), "StartGiantCardPhase")]
         [HarmonyPostfix]
-        public static IEnumerator ResurrectTargetIcons(IEnumerator rat, PirateSkullBossOpponent __instance)
+        public static IEnumerator ResurrectTargetIcons(IEnumerator res, PirateSkullBossOpponent __instance)
         {
-            yield return rat;
+            yield return res;
             PirateSkullBattleSequencer seq = TurnManager.Instance.SpecialSequencer as PirateSkullBattleSequencer;
             foreach (CardSlot slot in seq.cannonTargetSlots)
             {
                 yield return new WaitForSeconds(0.05f);
-                GameObject gameObject = Instantiate(seq.targetIconPrefab, slot.transform);
-                gameObject.transform.localPosition = new Vector3(0f, 0.25f, 0f);
-                gameObject.transform.localRotation = Quaternion.identity;
-                seq.targetIcons.Add(gameObject);
+                GameObject icon = Instantiate(seq.targetIconPrefab, slot.transform);
+                icon.transform.localPosition = new Vector3(0f, 0.25f, 0f);
+                icon.transform.localRotation = Quaternion.identity;
+                seq.targetIcons.Add(icon);
             }
         }
     }
